@@ -26,6 +26,7 @@ public class GhostManager : MonoBehaviour {
 
 	void Spawn() {						
 		GameObject enemyBullet = (GameObject) Instantiate (ghostPrefab, ghostSpawn.position, ghostSpawn.rotation);
+		enemyBullet.GetComponent<EnemyBehaviour>().direction = direction;
 
 		// Ghosts still alive after 20 seconds are removed.
 		Destroy(enemyBullet, 20.0f);
