@@ -64,7 +64,7 @@ public static class Game {
 		enemy.health = 1;
 		enemy.bulletType = colour;
 		enemy.waveMovement = wave;
-		enemy.movementHeight = 0.02f;
+		enemy.movementHeight = 1.2f;
 		enemy.movementFrequency = 1;
 
 		GhostManager manager = new GameObject(colour + "GhostManager").AddComponent<GhostManager>();

@@ -329,9 +329,11 @@ public class CubeController: MonoBehaviour {
 
     void OnApplicationQuit()
     {
-        // Abort interrupts the blocking Receive; the socket itself is never closed here.
+        // Abort interrupts the blocking Receive; closing the socket frees the port for the next start.
         if (receiveThread != null)
             receiveThread.Abort();
+        if (client != null)
+            client.Close();
     }
 
 }

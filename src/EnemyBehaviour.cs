@@ -20,15 +20,15 @@ public class EnemyBehaviour : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Starts from the current position each frame, so the wave offset adds up frame by frame
-		// rather than following a fixed path.
+		// Starts from the current position each frame; the wave offset is scaled by deltaTime, so
+		// the path is the same at any frame rate.
 		pos = transform.position;
 
 		if (waveMovement) {
 			pos.x += direction * Time.deltaTime;
 			// Vertical offset depends on x, not time, so faster direction values make the ghost
 			// bob faster.
-			pos.y += movementHeight * Mathf.Sin(pos.x * movementFrequency);
+			pos.y += movementHeight * Mathf.Sin(pos.x * movementFrequency) * Time.deltaTime;
 			transform.position = pos;			
 		} else {
 			pos.x += direction * Time.deltaTime;
