@@ -25,10 +25,10 @@ public class GhostManager : MonoBehaviour {
 	}
 
 	void Spawn() {						
-		GameObject enemyBullet = (GameObject) Instantiate (ghostPrefab, ghostSpawn.position, ghostSpawn.rotation);
-		enemyBullet.GetComponent<EnemyBehaviour>().direction = direction;
+		GameObject ghost = (GameObject) Instantiate (ghostPrefab, ghostSpawn.position, ghostSpawn.rotation);
+		ghost.GetComponent<EnemyBehaviour>().direction = direction;
 
 		// Ghosts still alive after 20 seconds are removed.
-		Destroy(enemyBullet, 20.0f);
+		Destroy(ghost, 20.0f);
 	}
 }
