@@ -71,7 +71,7 @@ public class CubeController: MonoBehaviour {
         baseRotation = new Vector3(0,0,0);
 
         toOri = new Quaternion();
-        baseOri = new Quaternion(0,0,0,1);
+        baseOri = Quaternion.identity;
         prevOri = new Quaternion();
         gravity = new Vector3();
 
